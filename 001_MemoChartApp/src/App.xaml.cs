@@ -91,7 +91,7 @@ public partial class App : Application
 
         window.Show();
 
-        if (expiryState == BuildExpiryState.Warning)
+        if (expiryState == BuildExpiryState.FinalWeek)
         {
             var updates = _services.GetRequiredService<UpdateService>();
             // Ensures the dialog appears at most once, although both the immediate call and every

@@ -24,14 +24,14 @@ public partial class LegendActionViewModel : ObservableObject
     [ObservableProperty]
     private bool _isPickerOpen;
 
-    public LegendActionViewModel(LegendAction action, Action<LegendAction> onChanged)
+    public LegendActionViewModel(LegendAction action, Action<LegendAction> onEdit)
     {
         Id = action.Id;
         // Fields are set directly so the change hooks stay silent and the owner is not called
         // during construction.
         _label = action.Label;
         _colorHex = action.ColorHex;
-        _onChanged = onChanged;
+        _onChanged = onEdit;
     }
 
     public Brush ColorBrush
