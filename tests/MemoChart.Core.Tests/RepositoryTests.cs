@@ -92,7 +92,8 @@ public sealed class RepositoryTests : IDisposable
         foreach (var path in new[] { bad, Path.Combine(_dir, "missing.json") })
         {
             Assert.Empty(PaintComparison.FindMismatches(new JsonChartRepository().Load(path), new Chart()));
-            Assert.Equal((1, 1), (new JsonPresetRepository().Load(path).Rows, new JsonPresetRepository().Load(path).Columns));
+            var preset = new JsonPresetRepository().Load(path);
+            Assert.Equal((1, 1), (preset.Rows, preset.Columns));
             Assert.Empty(new JsonDropdownRepository().Load(path).PresetPaths);
             Assert.Equal(1200, new JsonSettingsStore(path).Load().WindowWidth);
         }
