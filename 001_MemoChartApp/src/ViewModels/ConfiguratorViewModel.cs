@@ -209,6 +209,7 @@ public partial class ConfiguratorViewModel : ObservableObject
 
         DropdownPresets.Add(new DropdownPresetItem(
             Path.GetFileNameWithoutExtension(dlg.FileName), dlg.FileName));
+        MoveDropdownPresetDownCommand.NotifyCanExecuteChanged();
         UpdateLastUsedFolder(dlg.FileName);
     }
 
