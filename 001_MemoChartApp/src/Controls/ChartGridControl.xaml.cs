@@ -288,10 +288,16 @@ public partial class ChartGridControl : UserControl
     private void OnCellsGridMouseMove(object sender, MouseEventArgs e)
     {
         if (_dragMode == DragMode.None) return;
-        // If the button was released outside the window, the up event may never arrive. Moves are
-        // ignored until a matching press.
-        if (_dragMode == DragMode.Paint && e.LeftButton != MouseButtonState.Pressed) return;
-        if (_dragMode == DragMode.Erase && e.RightButton != MouseButtonState.Pressed) return;
+        // If the button was released outside the window, the up event may never arrive, so the
+        // drag ends here and the next press starts a fresh one.
+        if ((_dragMode == DragMode.Paint && e.LeftButton != MouseButtonState.Pressed) ||
+            (_dragMode == DragMode.Erase && e.RightButton != MouseButtonState.Pressed))
+        {
+            _dragMode = DragMode.None;
+            _lastDragCell = default;
+            CellsGrid.ReleaseMouseCapture();
+            return;
+        }
         var pos = e.GetPosition(CellsGrid);
         var (row, col) = GetCellAt(pos);
         if (row < 0 || (row == _lastDragCell.Row && col == _lastDragCell.Col)) return;
