@@ -197,18 +197,16 @@ public partial class ChartGridControl : UserControl
     {
         foreach (var (row, col) in cells)
         {
-            var row1 = row;
-            var col1 = col;
-            UpdateCell(row1, col1);
+            UpdateCell(row, col);
         }
     }
 
     private void PaintAtCell(int row, int col)
     {
-        var cpl = (Row: row, Col: col);
-        if (PaintCellCommand?.CanExecute(cpl) == true)
+        var cell = (Row: row, Col: col);
+        if (PaintCellCommand?.CanExecute(cell) == true)
         {
-            PaintCellCommand.Execute(cpl);
+            PaintCellCommand.Execute(cell);
             // The command changes the chart but not the item, so the item is re-read straight
             // afterwards.
             UpdateCell(row, col);
@@ -217,10 +215,10 @@ public partial class ChartGridControl : UserControl
 
     private void EraseAtCell(int row, int col)
     {
-        var cpl = (Row: row, Col: col);
-        if (EraseCellCommand?.CanExecute(cpl) == true)
+        var cell = (Row: row, Col: col);
+        if (EraseCellCommand?.CanExecute(cell) == true)
         {
-            EraseCellCommand.Execute(cpl);
+            EraseCellCommand.Execute(cell);
             UpdateCell(row, col);
         }
     }

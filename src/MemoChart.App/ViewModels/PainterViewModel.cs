@@ -25,10 +25,10 @@ public partial class PainterViewModel : ObservableObject
     public ObservableCollection<LegendActionViewModel> LegendActions { get; } = new();
 
     /// <summary>Raised with the cells painted with an action whose colour changed, so the view repaints them.</summary>
-    public event Action<IReadOnlyList<(int RowIndex, int Position)>>? ActionColorChanged;
+    public event Action<IReadOnlyList<(int Row, int Col)>>? ActionColorChanged;
 
     /// <summary>Raised with the cells that a removed action left, now cleared.</summary>
-    public event Action<IReadOnlyList<(int RowIndex, int Position)>>? OrphanedCellsCleared;
+    public event Action<IReadOnlyList<(int Row, int Col)>>? OrphanedCellsCleared;
 
     public PainterViewModel(IChartRepository chartRepository, AppSettings settings, ISettingsStore settingsStore)
     {
@@ -132,7 +132,7 @@ public partial class PainterViewModel : ObservableObject
         Chart = chart;
     }
 
-    private List<(int RowIndex, int Position)> CellsPaintedWith(Guid actionId)
+    private List<(int Row, int Col)> CellsPaintedWith(Guid actionId)
     {
         var cells = new List<(int, int)>();
         for (int r = 0; r < 13; r++)

@@ -30,9 +30,9 @@ public partial class PainterView : System.Windows.Controls.UserControl
     }
 
     // Both events repaint only the cells the view model reports.
-    private void OnOrphanedCellsCleared(System.Collections.Generic.IReadOnlyList<(int RowIndex, int Position)> cells)
+    private void OnOrphanedCellsCleared(System.Collections.Generic.IReadOnlyList<(int Row, int Col)> cells)
         => TheGrid.RefreshCells(cells);
 
-    private void OnActionColorChanged(System.Collections.Generic.IReadOnlyList<(int RowIndex, int Position)> cells)
+    private void OnActionColorChanged(System.Collections.Generic.IReadOnlyList<(int Row, int Col)> cells)
         => TheGrid.RefreshCells(cells);
 }
