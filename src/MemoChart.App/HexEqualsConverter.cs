@@ -5,7 +5,7 @@ using System.Windows.Data;
 namespace MemoChart.App;
 
 /// <summary>True when two hex color strings name the same color, ignoring a leading '#', letter case and an opaque "FF" alpha prefix.</summary>
-public sealed class HexEqualsConverter : System.Windows.Data.IMultiValueConverter
+public sealed class HexEqualsConverter : IMultiValueConverter
 {
     public object Convert(object[] values, Type targetType, object? parameter, CultureInfo culture)
     {

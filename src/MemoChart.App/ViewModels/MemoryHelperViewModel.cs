@@ -225,7 +225,7 @@ public partial class MemoryHelperViewModel : ObservableObject
             return;
 
         var painted = PaintedCells(SelectedChart);
-        _questionQueue = new QuestionQueue(painted, new System.Random());
+        _questionQueue = new QuestionQueue(painted, new Random());
 
         PaintLegendActions.Clear();
         foreach (var action in SelectedChart.Legend.Actions)

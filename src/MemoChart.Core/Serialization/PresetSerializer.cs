@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using System.Text.Json;
 using System.Text.Json.Serialization;
 
@@ -77,8 +76,8 @@ public static class PresetSerializer
     private static Preset FromDto(PresetDto dto)
     {
         // Grid size is held to 1..7 per side, so a saved 0x0 becomes 1x1 and 12x3 becomes 7x3.
-        var rows = System.Math.Clamp(dto.Rows, 1, 7);
-        var cols = System.Math.Clamp(dto.Cols, 1, 7);
+        var rows = Math.Clamp(dto.Rows, 1, 7);
+        var cols = Math.Clamp(dto.Cols, 1, 7);
         var preset = new Preset(rows, cols);
 
         foreach (var b in dto.Buttons)
@@ -90,7 +89,7 @@ public static class PresetSerializer
                 preset.SetButton(b.Row, b.Col,
                     new ButtonDefinition(b.Label, b.ColorHex, b.LinkedChartPath, b.IsVisible));
             }
-            catch (System.ArgumentOutOfRangeException)
+            catch (ArgumentOutOfRangeException)
             {
                 // skip out-of-range cells from other grid sizes
             }
